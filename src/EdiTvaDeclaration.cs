@@ -4,17 +4,12 @@ namespace Eai.Services.Declarations.Desktop {
   using System.Windows.Forms;
   using System.Xml;
   using SageEdiTvaLib;
-  using Eai.Shell.Tools.Core;
   using Ubiquis.Kernel.Core;
   using Eai.Shell.Desktop.RenderPkg.Tva;
-  using Eai.Shell.Desktop.RenderPkg;
   using Eai.Services.Declarations.Protocol;
   using Eai.Services.Declarations.Model;
   using Eai.Services.Declarations.Model.Declaration;
-  using Eai.Shell.Tools;
-  using Eai.Shell.Kernel;
   using Eai.Shell.Model.Services;
-  using Eai.Shell.Model;
 
   ///<summary>TVA Declaration, Global form.</summary>
   public class EdiTvaDeclaration {
@@ -347,10 +342,10 @@ namespace Eai.Services.Declarations.Desktop {
                                                         pivot.DestinataireOGA.Designation, 
                                                         pivot.DestinataireOGA.Adresse.Voie, 
                                                         pivot.DestinataireOGA.Adresse.Ville, 
-                                                        pivot.DestinataireOGA.Identifiant, 
+                                                        pivot.DestinataireOGA.Adresse.Numero.ToString(), 
                                                         pivot.DestinataireOGA.Adresse.CodePostal, 
-                                                        pivot.DestinataireOGA.Reference2,
-                                                        pivot.DestinataireOGA.Adresse.Numero.ToString());
+                                                        pivot.DestinataireOGA.Identifiant, 
+                                                        pivot.DestinataireOGA.Reference2);
               }
               else
               { 
