@@ -153,7 +153,7 @@ namespace Eai.Services.Declarations.Desktop {
     private void _initForms (SageEdiTvaLib.EdiTVAPivot12 pivot) {
       _forms.Clear ();
       // The form collection is 1-based. Types not listed are skipped. A second form of the same
-      // type makes Hashtable.Add throw, which ends up in the catch of _init.
+      // type makes Hashtable.Add throw, which the catch of _init logs and passes on.
       for (int i = 1; i <= pivot.Formulaires.Count; i++) {
         switch (pivot.Formulaires[i].Type) {
           case EdiTVAFormulaireType.TVAFORM_INTRACOMCABINE :
@@ -460,6 +460,7 @@ namespace Eai.Services.Declarations.Desktop {
       }
       catch (Exception ex) {
         UbiLog.Debug (ex);
+        throw;
       }
     }
 

@@ -88,6 +88,13 @@ namespace Eai.Services.Declarations.Desktop.Tests {
     }
 
     [Fact]
+    public void DeuxFormulairesDuMemeTypeFontEchouerLOuverture () {
+      EdiTVAPivot12 pivot = Exemple ();
+      pivot.Formulaires.AddNew (EdiTVAFormulaireType.TVAFORM_CA3);
+      Assert.Throws<ArgumentException> (() => Ouvrir (pivot));
+    }
+
+    [Fact]
     public void LesAcomptesNeSontLusQuAvecUn3514 () {
       EdiTVAPivot12 pivot = Exemple ();
       pivot.Acompte = 300;
