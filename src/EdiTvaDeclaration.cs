@@ -192,8 +192,7 @@ namespace Eai.Services.Declarations.Desktop {
       }
       // A CA3 without its annex gets an empty CA3310 added to both the pivot and _forms.
       if (Contains (T3310CA3) && !Contains (T3310A)) {
-        IEdiTVAFormulaire2 pf2 = pivot.Formulaires.AddNew (EdiTVAFormulaireType.TVAFORM_CA3310);      
-        _forms.Add (T3310A, new EdiTvaForm (pf2));
+        _forms.Add (T3310A, new EdiTvaForm (pivot.Formulaires.AddNew (EdiTVAFormulaireType.TVAFORM_CA3310)));
       }
     }
 
@@ -256,7 +255,7 @@ namespace Eai.Services.Declarations.Desktop {
             // A JB amount on the CA3 is copied into DH of the 3519. The f519 form exists because a
             // CA3 always has a 3519 added above. The warning is shown only on first display and
             // only for a non-zero amount.
-            if ((t = (EdiTvaTaxe)fa.Taxe ("JB")) != null) {
+            if ((t = fa.Taxe ("JB")) != null) {
               if (affiche && t.Valeur != 0) {
                 MessageBox.Show (EdiTvaResourceErr.WarningAttention3519ARemplir);
               }
