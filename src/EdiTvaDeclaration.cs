@@ -638,7 +638,7 @@ namespace Eai.Services.Declarations.Desktop {
 
       // This is computed after the empty forms are pruned and the entered taxes are copied into
       // the pivot. A 3519 standing alone counts as a refund-only return and never carries the OGA.
-      bool declareNonFrancais =   ( DeclarationOga && !Declaration3519Seul  && !(pivot.Formulaires.Count == 1 && pivot.Formulaires.get_Formulaire(EdiTVAFormulaireType.TVAFORM_DA) != null));
+      bool declareOga =   ( DeclarationOga && !Declaration3519Seul  && !(pivot.Formulaires.Count == 1 && pivot.Formulaires.get_Formulaire(EdiTVAFormulaireType.TVAFORM_DA) != null));
       
       try {
 
@@ -814,8 +814,8 @@ namespace Eai.Services.Declarations.Desktop {
         // --------------------
         // Remplir les Oga ....
         // --------------------
-        if(declareNonFrancais){
-            // The OGA is written only when declareNonFrancais is true, and its organisation type
+        if(declareOga){
+            // The OGA is written only when declareOga is true, and its organisation type
             // is forced to OG.
             _ogaRens.CreateToTva (pivot.DestinataireOGA);
             pivot.DestinataireOGA.NumeroReference = _ogaRens.NumeroOga;
@@ -903,7 +903,7 @@ namespace Eai.Services.Declarations.Desktop {
       // -------------------------------------------------------------------------------------------------------
       if(ServiceCapabilities.Instance.OpCoCode != ServiceOpCoCodeEnum.OperationalCustomerServices)
       {
-        if(declareNonFrancais){
+        if(declareOga){
           if (_tvaOgaUsed != null) {
             _tvaOgaUsed.ModifyTvaOga( _ogaRens.NumeroOga,
                                       _ogaRens.Nom,
