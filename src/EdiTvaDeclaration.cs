@@ -775,7 +775,7 @@ namespace Eai.Services.Declarations.Desktop {
           // This is only reached when Declaration3519Seul was already true and pruning removed
           // every form, including the 3519.
           if (_forms.Count == 0) {
-            formErrors.AddError (null, string.Empty, EdiTvaResourceErr.Empty3915);
+            formErrors.AddError (null, string.Empty, EdiTvaResourceErr.Empty3519);
           }
           else {
             _controle3519 ((EdiTvaForm)_forms [T3519], formErrors);
@@ -1008,7 +1008,7 @@ namespace Eai.Services.Declarations.Desktop {
         // ------------------------------
         if (isNoTva || isTva || isRemb) {
           if (String.IsNullOrEmpty (_identif.Remboursement.Nom) || String.IsNullOrEmpty (_identif.Remboursement.Qualite)) {
-            formErrors.AddError (null, string.Empty, EdiTvaResourceErr.ErrInfoDemaneurObligatoire);
+            formErrors.AddError (null, string.Empty, EdiTvaResourceErr.ErrInfoDemandeurObligatoire);
             result = true;
           }
           if (String.IsNullOrEmpty (_identif.Remboursement.Ville)) {

@@ -221,10 +221,10 @@ namespace Eai.Services.Declarations.Desktop.Tests {
 
     [Theory]
     [InlineData ("FG", null, EdiTvaResourceErr.ErrAucunMontantRembourser)]
-    [InlineData ("DH", "Nom", EdiTvaResourceErr.ErrInfoDemaneurObligatoire)]
+    [InlineData ("DH", "Nom", EdiTvaResourceErr.ErrInfoDemandeurObligatoire)]
     [InlineData ("DH", "Ville", EdiTvaResourceErr.ErrLieuDemandeRembObligatoire)]
     [InlineData ("DH", null, null)]
-    [InlineData (null, null, EdiTvaResourceErr.Empty3915)]
+    [InlineData (null, null, EdiTvaResourceErr.Empty3519)]
     public void LesReglesDeLa3519Seule (string ligne, string videChamp, string erreur) {
       EdiTVAPivot12 pivot = Exemple ();
       pivot.Formulaires.Liste.Clear ();
